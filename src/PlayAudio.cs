@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class PlayAudio : MonoBehaviour
+{
+    public GameObject myAudio;
+
+    public void CallPlayAudio()
+    {
+        myAudio.GetComponent<AudioSource>().Play();
+    }
+}
