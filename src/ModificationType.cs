@@ -1,0 +1,6 @@
+public enum ModificationType
+{
+    Normal,
+    RemoveAds,
+    Special
+}

@@ -1,0 +1,6 @@
+public enum TypeAds
+{
+    Applovin,
+    Admob,
+    Chartboost
+}
