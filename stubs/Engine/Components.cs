@@ -143,7 +143,7 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public float fillAmount = 1;
-        public override string ToString() => $"image {sprite}" + (fillAmount == 1 ? "" : $" fill {fillAmount:0.##}");
+        public override string ToString() => $"image {sprite}".TrimEnd() + (fillAmount == 1 ? "" : $" fill {fillAmount:0.##}");
     }
 
     public class Text : Behaviour

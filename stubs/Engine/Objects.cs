@@ -121,6 +121,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 
         public static GameObject Find(string name) => EngineHost.ActiveObjects().FirstOrDefault(g => g.name == name);
 
