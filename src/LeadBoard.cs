@@ -43,6 +43,10 @@ public class LeadBoard : MonoBehaviour
 	/// Set in CallStart. Every coroutine here reads it, so none can start before CallStart has run.
 	/// </summary>
 	GameManager gm;
+	/// <summary>
+	/// The highest bracket (1 for A to 4 for D) that has shown rows since CallStart; its first row is the top player.
+	/// </summary>
+	int topBracket;
 	bool editing;
 	public GameObject selectAvatar;
 	// Use this for initialization
@@ -64,6 +68,7 @@ public class LeadBoard : MonoBehaviour
 		loadingCicle.SetActive(true);
 		listScoreParent.SetActive(false);
 		editing = false;
+		topBracket = int.MaxValue;
 		selectAvatar.SetActive(false);
 		// The custom picture is uploaded only when the player chose their own image and one is
 		// loaded. This runs alongside the score post, not before it.
@@ -79,8 +84,8 @@ public class LeadBoard : MonoBehaviour
 	void CallBack(bool result)
 	{
 		if (result) {
-			// All five requests run at once and may finish in any order. Each row coroutine writes
-			// to avatarTop, so the row that finishes last decides the top name and avatar.
+			// All five requests run at once and may finish in any order. Only the highest bracket
+			// with rows writes avatarTop, so the board's first player is the top player.
 			StartCoroutine(GetMyScore());
 			StartCoroutine(GetScoreD());
 			StartCoroutine(GetScoreC());
@@ -129,6 +134,10 @@ public class LeadBoard : MonoBehaviour
 		// rows stay as they were.
 		if (_resuilt.text != "null" && _resuilt.text != string.Empty) {
 			listAvatarPlayerA = new List<Texture2D>();
+			listScoreParent.SetActive(true);
+			loadingCicle.SetActive(false);
+			bool isTop = topBracket >= 1;
+			topBracket = 1;
 			// One player per line. TrimEnd drops the final newline so no empty last line is
 			// parsed.
 			string[] listScore = _resuilt.text.TrimEnd('\n').Split ('\n');
@@ -186,7 +195,7 @@ public class LeadBoard : MonoBehaviour
 				//index at 0
 				index.GetChild (0).GetComponent<Text> ().text = index1.ToString ();
 				name.GetComponent<Text> ().text = info [1];
-				if (i == 0) {
+				if (i == 0 && isTop) {
 					avatarTop.GetComponent<GetInforTop1> ().nameTop.text = info [1];
 				}
 				score.GetComponent<Text> ().text = info [2];
@@ -203,7 +212,7 @@ public class LeadBoard : MonoBehaviour
 				// negative value means a custom image fetched from linkGetAvatar + id + ".jpg".
 				if (indexAvatar > 0) {
 					avatar.GetChild (0).GetChild (0).GetComponent<Image> ().sprite = gm.listAvatarChoose [indexAvatar - 1];
-					if (i == 0) {
+					if (i == 0 && isTop) {
 						avatarTop.GetComponent<GetInforTop1> ().avatarTop.sprite = gm.listAvatarChoose [indexAvatar - 1];
 					}
 				} else {
@@ -230,6 +239,13 @@ public class LeadBoard : MonoBehaviour
 		if (_resuilt.text != "null" && _resuilt.text != string.Empty)
 		{
 			listAvatarPlayerB = new List<Texture2D>();
+			listScoreParent.SetActive(true);
+			loadingCicle.SetActive(false);
+			bool isTop = topBracket >= 2;
+			if (isTop)
+			{
+				topBracket = 2;
+			}
 			string[] listScore = _resuilt.text.TrimEnd('\n').Split('\n');
 			//Lấy danh sách dòng chơi
 			for (int i = 2; i < listScoreB.transform.childCount; i++)
@@ -288,7 +304,7 @@ public class LeadBoard : MonoBehaviour
 				//index at 0
 				index.GetChild(0).GetComponent<Text>().text = index1.ToString();
 				name.GetComponent<Text>().text = info[1];
-				if (i == 0)
+				if (i == 0 && isTop)
 				{
 					avatarTop.GetComponent<GetInforTop1>().nameTop.text = info[1];
 				}
@@ -302,7 +318,7 @@ public class LeadBoard : MonoBehaviour
 				if (indexAvatar > 0)
 				{
 					avatar.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-					if (i == 0)
+					if (i == 0 && isTop)
 					{
 						avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
 					}
@@ -332,6 +348,13 @@ public class LeadBoard : MonoBehaviour
 		if (_resuilt.text != "null" && _resuilt.text != string.Empty)
 		{
 			listAvatarPlayerC = new List<Texture2D>();
+			listScoreParent.SetActive(true);
+			loadingCicle.SetActive(false);
+			bool isTop = topBracket >= 3;
+			if (isTop)
+			{
+				topBracket = 3;
+			}
 			string[] listScore = _resuilt.text.TrimEnd('\n').Split('\n');
 			//Lấy danh sách dòng chơi
 			for (int i = 2; i < listScoreC.transform.childCount; i++)
@@ -390,7 +413,7 @@ public class LeadBoard : MonoBehaviour
 				//index at 0
 				index.GetChild(0).GetComponent<Text>().text = index1.ToString();
 				name.GetComponent<Text>().text = info[1];
-				if (i == 0)
+				if (i == 0 && isTop)
 				{
 					avatarTop.GetComponent<GetInforTop1>().nameTop.text = info[1];
 				}
@@ -404,7 +427,7 @@ public class LeadBoard : MonoBehaviour
 				if (indexAvatar > 0)
 				{
 					avatar.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-					if (i == 0)
+					if (i == 0 && isTop)
 					{
 						avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
 					}
@@ -434,9 +457,12 @@ public class LeadBoard : MonoBehaviour
 		if (_resuilt.text != "null" && _resuilt.text != string.Empty)
 		{
 			listAvatarPlayerD = new List<Texture2D>();
-			// Only bracket D's result toggles the whole list and the loading circle. Brackets A to
-			// C never show or hide them.
 			listScoreParent.SetActive(true);
+			bool isTop = topBracket >= 4;
+			if (isTop)
+			{
+				topBracket = 4;
+			}
 			string[] listScore = _resuilt.text.TrimEnd('\n').Split('\n');
 			//Lấy danh sách dòng chơi
 			for (int i = 2; i < listScoreD.transform.childCount; i++)
@@ -495,7 +521,7 @@ public class LeadBoard : MonoBehaviour
 				//index at 0
 				index.GetChild(0).GetComponent<Text>().text = index1.ToString();
 				name.GetComponent<Text>().text = info[1];
-				if (i == 0)
+				if (i == 0 && isTop)
 				{
 					avatarTop.GetComponent<GetInforTop1>().nameTop.text = info[1];
 				}
@@ -509,7 +535,7 @@ public class LeadBoard : MonoBehaviour
 				if (indexAvatar > 0)
 				{
 					avatar.GetChild(0).GetChild(0).GetComponent<Image>().sprite = gm.listAvatarChoose[indexAvatar - 1];
-					if (i == 0)
+					if (i == 0 && isTop)
 					{
 						avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = gm.listAvatarChoose[indexAvatar - 1];
 					}
@@ -520,13 +546,6 @@ public class LeadBoard : MonoBehaviour
 				}
 			}
 			loadingCicle.SetActive(false);
-		}
-		else
-		{
-			// With no D rows the list stays hidden behind the loading circle, even if the other
-			// brackets returned rows.
-			loadingCicle.SetActive(true);
-			listScoreParent.SetActive(false);
 		}
 	}
 	/// <summary>
@@ -667,8 +686,8 @@ public class LeadBoard : MonoBehaviour
 			}
 			avatar.sprite = Sprite.Create(listAvatarPlayerA[index], new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
 			// Row 0 is the top of its bracket, so its downloaded picture is also shown on
-			// avatarTop.
-			if (index == 0) {
+			// avatarTop when its bracket is the board's top.
+			if (index == 0 && topBracket == 1) {
 				avatarTop.GetComponent<GetInforTop1> ().avatarTop.sprite = avatar.sprite;
 			}
 		}
@@ -695,7 +714,7 @@ public class LeadBoard : MonoBehaviour
 				height = 128;
 			}
 			avatar.sprite = Sprite.Create(listAvatarPlayerB[index], new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
-			if (index == 0)
+			if (index == 0 && topBracket == 2)
 			{
 				avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
 			}
@@ -723,7 +742,7 @@ public class LeadBoard : MonoBehaviour
 				height = 128;
 			}
 			avatar.sprite = Sprite.Create(listAvatarPlayerC[index], new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
-			if (index == 0)
+			if (index == 0 && topBracket == 3)
 			{
 				avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
 			}
@@ -751,7 +770,7 @@ public class LeadBoard : MonoBehaviour
 				height = 128;
 			}
 			avatar.sprite = Sprite.Create(listAvatarPlayerD[index], new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
-			if (index == 0)
+			if (index == 0 && topBracket == 4)
 			{
 				avatarTop.GetComponent<GetInforTop1>().avatarTop.sprite = avatar.sprite;
 			}

@@ -2,9 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.IO;
 using System.Reflection;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
@@ -37,8 +41,34 @@ public static class TestGame
         Environment.SetEnvironmentVariable("GAME_ADS", ads);
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_DEVICE_ID", "device-" + Guid.NewGuid());
+        Environment.SetEnvironmentVariable("GAME_GALLERY_FILE", null);
+        // Every product priced, so that no product button asks again and again for its price.
+        string catalogue = Path.GetTempFileName();
+        File.WriteAllLines(catalogue, new[] { "com.game.coins1000;$1", "com.game.coins5000;$4", "com.game.coins20000;$9", "com.game.removeads;$2", "com.game.special;$5" });
+        Environment.SetEnvironmentVariable("GAME_CATALOGUE", catalogue);
         Scene.Build(server);
-        EngineHost.RunUntilIdle(0.3);
+        EngineHost.RunUntilIdle(0.2);
+        EngineHost.Frame(1);
+    }
+
+    /// <summary>The score server stand-in on a free loopback port.</summary>
+    public static WebApplication StartServer(out string url)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return ScoreServer.Start(url);
+    }
+
+    /// <summary>Another device's score, posted as the game posts it.</summary>
+    public static void Post(string url, string device, string name, int score, int indexAvatar)
+    {
+        var form = new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["idDevice"] = device, ["name"] = name, ["score"] = score.ToString(), ["weapon"] = "1", ["indexAvatar"] = indexAvatar.ToString(),
+        });
+        Assert.Equal("Done", new HttpClient().PostAsync(url + "/PostScore.php", form).Result.Content.ReadAsStringAsync().Result);
     }
 
     public static T Get<T>(string name) => Scene.Find(name).GetComponent<T>();

@@ -155,6 +155,7 @@ namespace UnityEngine.UI
     public class InputField : Behaviour
     {
         public string text = "";
+        public void SetTextWithoutNotify(string input) => text = input;
         public override string ToString() => $"input \"{text}\"";
     }
 }
