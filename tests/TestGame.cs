@@ -19,7 +19,7 @@ public static class TestGame
 {
     static Dictionary<FieldInfo, object> initial;
 
-    public static void Start(string prefs = "", string server = "http://127.0.0.1:1", string ads = "Applovin", string platform = "LinuxPlayer")
+    public static void Start(string prefs = "", string server = "http://127.0.0.1:1", string ads = "Applovin", string platform = "LinuxPlayer", string[] catalogue = null)
     {
         if (initial == null)
         {
@@ -42,10 +42,10 @@ public static class TestGame
         Environment.SetEnvironmentVariable("GAME_PLATFORM", platform);
         Environment.SetEnvironmentVariable("GAME_DEVICE_ID", "device-" + Guid.NewGuid());
         Environment.SetEnvironmentVariable("GAME_GALLERY_FILE", null);
-        // Every product priced, so that no product button asks again and again for its price.
-        string catalogue = Path.GetTempFileName();
-        File.WriteAllLines(catalogue, new[] { "com.game.coins1000;$1", "com.game.coins5000;$4", "com.game.coins20000;$9", "com.game.removeads;$2", "com.game.special;$5" });
-        Environment.SetEnvironmentVariable("GAME_CATALOGUE", catalogue);
+        // By default every product is priced, so that no product button asks again and again for its price.
+        string prices = Path.GetTempFileName();
+        File.WriteAllLines(prices, catalogue ?? new[] { "com.game.coins1000;$1", "com.game.coins5000;$4", "com.game.coins20000;$9", "com.game.removeads;$2", "com.game.special;$5" });
+        Environment.SetEnvironmentVariable("GAME_CATALOGUE", prices);
         Scene.Build(server);
         EngineHost.RunUntilIdle(0.2);
         EngineHost.Frame(1);

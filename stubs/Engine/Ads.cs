@@ -103,7 +103,7 @@ namespace GoogleMobileAds.Api
         public static RewardBasedVideoAd Instance => instance ??= new RewardBasedVideoAd();
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad { add { } remove { } } // loads never fail here
         public void LoadAd(AdRequest request, string adUnitId) => loaded = true;
         public bool IsLoaded() => loaded;
         public void Show()
