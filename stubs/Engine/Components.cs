@@ -71,7 +71,7 @@ namespace UnityEngine
         public override string ToString() => $"sprite {sprite}" + (enabled ? "" : " (hidden)");
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {

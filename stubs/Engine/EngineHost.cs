@@ -22,12 +22,12 @@ namespace UnityEngine
         public static List<Exception> errors = new List<Exception>();
 
         /// <summary>True while a coroutine, an Invoke or an SDK's answer waits for a later frame.</summary>
-        public static bool Waiting => coroutines.Count > 0 || invokes.Count > 0 || nextFrame.Count > 0;
+        internal static bool Waiting => coroutines.Count > 0 || invokes.Count > 0 || nextFrame.Count > 0;
 
         public static IEnumerable<GameObject> Roots => roots.ToList();
 
         /// <summary>Runs an action on the next frame (the SDK stand-ins answer this way).</summary>
-        public static void Later(Action action) => nextFrame.Add(action);
+        internal static void Later(Action action) => nextFrame.Add(action);
 
         internal static IEnumerable<GameObject> ActiveObjects()
         {
@@ -117,11 +117,10 @@ namespace UnityEngine
             coroutine.done = true;
         }
 
-        /// <summary>One frame: the clock moves on by deltaTime, then Start, Update, the SDKs' answers,
+        /// <summary>One frame: the clock moves on by deltaTime seconds, then Start, Update, the SDKs' answers,
         /// Invoke, coroutines, and last the objects destroyed during the frame.</summary>
         public static void Frame(float deltaTime)
         {
-            Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             List<MonoBehaviour> behaviours = ActiveObjects().SelectMany(g => g.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
             foreach (MonoBehaviour behaviour in behaviours.Where(b => !b.started))

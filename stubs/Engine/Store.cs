@@ -69,7 +69,6 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public string storeSpecificId => id;
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
@@ -108,7 +107,7 @@ namespace UnityEngine.Purchasing
         public T Configure<T>() where T : IStoreConfiguration => (T)(object)new StandInStore(null);
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add(new ProductDefinition { id = id, type = type });
+            products.Add(new ProductDefinition { id = id });
             return this;
         }
     }
