@@ -65,11 +65,12 @@ public static class Scene
     /// <summary>Points Modules' addresses at the score server, keeping each path, and builds the scene.</summary>
     public static void Build(string server)
     {
-        Modules.linkGetMyScore = server + new Uri(Modules.linkGetMyScore).AbsolutePath;
-        Modules.linkGetScores = server + new Uri(Modules.linkGetScores).AbsolutePath;
-        Modules.linkPostScore = server + new Uri(Modules.linkPostScore).AbsolutePath;
-        Modules.linkPostAvatar = server + new Uri(Modules.linkPostAvatar).AbsolutePath;
-        Modules.linkGetAvatar = server + new Uri(Modules.linkGetAvatar).AbsolutePath;
+        Func<string, string> at = link => server + new Uri(link).AbsolutePath;
+        Modules.linkGetMyScore = at(Modules.linkGetMyScore);
+        Modules.linkGetScores = at(Modules.linkGetScores);
+        Modules.linkPostScore = at(Modules.linkPostScore);
+        Modules.linkPostAvatar = at(Modules.linkPostAvatar);
+        Modules.linkGetAvatar = at(Modules.linkGetAvatar);
 
         prefabs = Obj("Prefabs", null, false).transform;
         GameObject scene = Obj("Scene", null, false);
