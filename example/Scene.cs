@@ -136,6 +136,9 @@ public static class Scene
         ads.bannerAndroid = "banner-android";
         ads.interAnroid = "interstitial-android";
         ads.rewardAndroid = "rewarded-android";
+        ads.bannerIOS = "banner-ios";
+        ads.interIOS = "interstitial-ios";
+        ads.rewardIOS = "rewarded-ios";
         ads.useBanner = true;
 
         // The weapons shop: Shop / ScrollView / Viewport / Weapons / <weapon number>, the preview is Shop's child 2.

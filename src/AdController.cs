@@ -40,9 +40,10 @@ public class AdController : MonoBehaviour
             checkExist = true;
             DontDestroyOnLoad(gameObject);
         }
-        bannerAdId = bannerAndroid;
-        interstitialAdId = interAnroid;
-        rewardVideoAdId = rewardAndroid;
+        bool iOS = Application.platform == RuntimePlatform.IPhonePlayer;
+        bannerAdId = iOS ? bannerIOS : bannerAndroid;
+        interstitialAdId = iOS ? interIOS : interAnroid;
+        rewardVideoAdId = iOS ? rewardIOS : rewardAndroid;
 
        
     }
@@ -72,6 +73,8 @@ public class AdController : MonoBehaviour
          }
         else if (typeAds == TypeAds.Admob)
         {
+        if (bannerView != null)
+            bannerView.Destroy();
         if (isOnTop)
         {
              bannerView = new BannerView(bannerAdId, AdSize.SmartBanner, AdPosition.Top);
@@ -172,9 +175,12 @@ public class AdController : MonoBehaviour
         
     }
 
+    /// <summary>
+    /// An AdMob interstitial shows once, so the next one loads as this one closes.
+    /// </summary>
     private void onInterstitialCloseEvent(object sender, EventArgs args)
     {
-        
+        loadInterstitial();
     }
     #endregion
 

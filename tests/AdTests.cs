@@ -7,11 +7,11 @@ using Xunit;
 
 public class AdTests
 {
-    static StringWriter Start(string ads, string prefs = "")
+    static StringWriter Start(string ads, string prefs = "", string platform = "LinuxPlayer")
     {
         var output = new StringWriter();
         Console.SetOut(output);
-        TestGame.Start(prefs, ads: ads);
+        TestGame.Start(prefs, ads: ads, platform: platform);
         return output;
     }
 
@@ -26,15 +26,17 @@ public class AdTests
     [InlineData("Applovin", "AppLovin: banner shown")]
     [InlineData("Admob", "AdMob: banner banner-android shown at the Bottom")]
     [InlineData("Chartboost", null)]
-    public void BannerInterstitialAndRewardedVideoOnEachNetwork(string network, string banner)
+    [InlineData("Admob", "AdMob: banner banner-ios shown at the Bottom", "IPhonePlayer")]
+    public void BannerInterstitialAndRewardedVideoOnEachNetwork(string network, string banner, string platform = "LinuxPlayer")
     {
-        StringWriter output = Start(network);
+        StringWriter output = Start(network, platform: platform);
         string started = Take(output);
         if (banner != null) Assert.Contains(banner, started);
         AdController ads = TestGame.Get<AdController>("AdController");
         for (int i = 0; i < 2; i++)
         {
             ads.showInterstitial();
+            EngineHost.RunUntilIdle();
             Assert.Contains("interstitial", Take(output));
         }
         ads.showRewardVideo();

@@ -81,7 +81,8 @@ namespace GoogleMobileAds.Api
         bool loaded;
         public event EventHandler<EventArgs> OnAdOpening, OnAdClosed;
         public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
-        public void LoadAd(AdRequest request) => loaded = true;
+        /// <summary>As on a device, the ad is ready only on a later frame.</summary>
+        public void LoadAd(AdRequest request) => EngineHost.Later(() => loaded = true);
         public bool IsLoaded() => loaded;
         public void Show()
         {
