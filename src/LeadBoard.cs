@@ -630,6 +630,7 @@ public class LeadBoard : MonoBehaviour
 				StartCoroutine(LoadMyAvatar(Modules.linkGetAvatar + idDevice + ".jpg"));
 			}
 		}
+		_resuilt.Dispose();
 	}
 	//Load avatar
 	IEnumerator LoadMyAvatar(string url)
@@ -640,12 +641,14 @@ public class LeadBoard : MonoBehaviour
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
-		if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null)
+		// Each read of www.texture makes a new texture, so it is read once.
+		Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+		if (string.IsNullOrEmpty(www.error) && url != "Null" && texture != null)
 		{
 			// Uses at most a 128x128 region taken from the bottom-left corner, with no scaling. A
 			// 200x90 image gives a 128x90 sprite with its pivot at the bottom-left.
-			int widht = www.texture.width;
-			int height = www.texture.height;
+			int widht = texture.width;
+			int height = texture.height;
 			if (widht > 128)
 			{
 				widht = 128;
@@ -654,7 +657,7 @@ public class LeadBoard : MonoBehaviour
 			{
 				height = 128;
 			}
-			myAvatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
+			myAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, widht, height), new Vector2(0.0f, 0.0f));
 			gm.mineRankBar.GetComponent<MineRankController>().myAvatar.sprite = myAvatar.sprite;
 		}
 		www.Dispose();

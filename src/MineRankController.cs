@@ -74,6 +74,7 @@ public class MineRankController : MonoBehaviour
 
             }
         }
+        _resuilt.Dispose();
 
         yield break;
     }
@@ -83,10 +84,12 @@ public class MineRankController : MonoBehaviour
         while (!www.isDone && string.IsNullOrEmpty(www.error))
             yield return new WaitForSeconds(0.1f);
 
-        if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null)
+        // Each read of www.texture makes a new texture, so it is read once.
+        Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+        if (string.IsNullOrEmpty(www.error) && url != "Null" && texture != null)
         {
-            int _width = www.texture.width;
-            int _height = www.texture.height;
+            int _width = texture.width;
+            int _height = texture.height;
             if (_width > 128)
             {
                 _width = 128;
@@ -95,7 +98,7 @@ public class MineRankController : MonoBehaviour
             {
                 _height = 128;
             }
-            myAvatar.sprite = Sprite.Create(www.texture, new Rect(0, 0, _width, _height), new Vector2(0, 0));
+            myAvatar.sprite = Sprite.Create(texture, new Rect(0, 0, _width, _height), new Vector2(0, 0));
         }
 
         www.Dispose();

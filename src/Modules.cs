@@ -341,6 +341,7 @@ public class Modules : MonoBehaviour
         {
             statusPost = false;
         }
+        _resuilt.Dispose();
         CallBack(statusPost);
 
     }
@@ -359,6 +360,7 @@ public class Modules : MonoBehaviour
         if (www.text == "Done")
         {
         }
+        www.Dispose();
 
     }
     public static bool CheckChristmas()
