@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
@@ -138,10 +139,8 @@ public class BoardTests
         Assert.Equal(1, PlayerPrefs.GetInt("UseMyImage"));
         Assert.Equal("picture 128x128", board.myAvatar.sprite.ToString());
         Assert.Equal("picture 128x128", TestGame.Get<MineRankController>("MineRank").myAvatar.sprite.ToString());
-        Assert.Equal(HttpStatusCodeOk, (int)new HttpClient().GetAsync(url + "/avatars/" + SystemInfo.deviceUniqueIdentifier + ".jpg").Result.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, new HttpClient().GetAsync(url + "/avatars/" + SystemInfo.deviceUniqueIdentifier + ".jpg").Result.StatusCode);
     }
-
-    const int HttpStatusCodeOk = 200;
 
     [Fact]
     public void RankBarShowsRankAndAvatar()

@@ -1,6 +1,7 @@
 // Stand-ins for the ad SDKs that AdController calls: AppLovin, Google Mobile Ads (GoogleMobileAds.Api) and
-// Chartboost (ChartboostSDK). A load makes an ad ready; a show prints what it shows and uses the ad up; the end
-// of a rewarded video and an ad's opening and closing come on a later frame.
+// Chartboost (ChartboostSDK). A load makes an ad ready (an AdMob interstitial on the next frame); a show prints
+// what it shows and uses the ad up; the end of a rewarded video and an ad's opening and closing come on a later
+// frame.
 using System;
 using UnityEngine;
 
