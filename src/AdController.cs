@@ -164,10 +164,10 @@ public class AdController : MonoBehaviour
              interstitial.Show();
              // Removing each handler before adding it keeps exactly one subscription per handler,
              // however many times this runs. Removing a handler that was never added does nothing.
-             interstitial.OnAdOpening -= new System.EventHandler<System.EventArgs>(onInterstitialEvent);
-            interstitial.OnAdClosed -= new System.EventHandler<System.EventArgs>(onInterstitialCloseEvent);
-            interstitial.OnAdOpening += new System.EventHandler<System.EventArgs>(onInterstitialEvent);
-             interstitial.OnAdClosed += new System.EventHandler<System.EventArgs>(onInterstitialCloseEvent);
+             interstitial.OnAdOpening -= onInterstitialEvent;
+            interstitial.OnAdClosed -= onInterstitialCloseEvent;
+            interstitial.OnAdOpening += onInterstitialEvent;
+             interstitial.OnAdClosed += onInterstitialCloseEvent;
          }
     }
     private void onInterstitialEvent(object sender, EventArgs args)
@@ -250,15 +250,15 @@ public class AdController : MonoBehaviour
             rewardBasedVideo.Show();
             // Same remove-then-add pattern, so a single completed video grants one reward rather
             // than one per earlier show.
-            rewardBasedVideo.OnAdRewarded -= new System.EventHandler<Reward>(onRewardedVideoEvent);
-            rewardBasedVideo.OnAdClosed -= new System.EventHandler<System.EventArgs>(onRewardedVideoSkippedEvent);
+            rewardBasedVideo.OnAdRewarded -= onRewardedVideoEvent;
+            rewardBasedVideo.OnAdClosed -= onRewardedVideoSkippedEvent;
 
-            rewardBasedVideo.OnAdFailedToLoad -= new System.EventHandler<AdFailedToLoadEventArgs>(onRewardedVideoFailedEvent);
+            rewardBasedVideo.OnAdFailedToLoad -= onRewardedVideoFailedEvent;
 
-            rewardBasedVideo.OnAdRewarded += new System.EventHandler<Reward>(onRewardedVideoEvent);
-            rewardBasedVideo.OnAdClosed += new System.EventHandler<System.EventArgs>(onRewardedVideoSkippedEvent);
+            rewardBasedVideo.OnAdRewarded += onRewardedVideoEvent;
+            rewardBasedVideo.OnAdClosed += onRewardedVideoSkippedEvent;
 
-            rewardBasedVideo.OnAdFailedToLoad += new System.EventHandler<AdFailedToLoadEventArgs>(onRewardedVideoFailedEvent);
+            rewardBasedVideo.OnAdFailedToLoad += onRewardedVideoFailedEvent;
 
             }
             else
