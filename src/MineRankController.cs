@@ -21,7 +21,7 @@ public class MineRankController : MonoBehaviour
             GameManager gameManager = FindObjectOfType<GameManager>();
             myAvatar.sprite = gameManager.listAvatarChoose[PlayerPrefs.GetInt("IndexAvatar", 1) - 1];
         }
-        StartCoroutine(Modules.PostScore(delegate (bool result) { CallBack(result); }));
+        StartCoroutine(Modules.PostScore(CallBack));
     }
     void CallBack(bool result)
     {

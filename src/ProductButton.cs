@@ -25,7 +25,7 @@ public class ProductButton : MonoBehaviour
                 if (Purchaser.Instance.IsInitialized() && price != null)
                 {
                     price.text = "Cost: ????";
-                    string _cost = Purchaser.m_StoreController.products.WithID(pIAP.ID).metadata.localizedPriceString.ToString();
+                    string _cost = Purchaser.m_StoreController.products.WithID(pIAP.ID).metadata.localizedPriceString;
                     if (_cost != string.Empty)
                     {
                         price.text = "Cost: " + _cost;
