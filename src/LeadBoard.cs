@@ -639,7 +639,7 @@ public class LeadBoard : MonoBehaviour
 		// The loop ends on completion or on the first error, whichever comes first.
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(Modules.requestTime);
 		}
 		// Each read of www.texture makes a new texture, so it is read once.
 		Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
@@ -668,7 +668,7 @@ public class LeadBoard : MonoBehaviour
 		WWW www = new WWW(url);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(Modules.requestTime);
 		}
 		// The avatar check skips rows whose Image was destroyed by a refresh before the download
 		// finished.
@@ -701,7 +701,7 @@ public class LeadBoard : MonoBehaviour
 		WWW www = new WWW(url);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(Modules.requestTime);
 		}
 		if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null && avatar != null)
 		{
@@ -729,7 +729,7 @@ public class LeadBoard : MonoBehaviour
 		WWW www = new WWW(url);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(Modules.requestTime);
 		}
 		if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null && avatar != null)
 		{
@@ -757,7 +757,7 @@ public class LeadBoard : MonoBehaviour
 		WWW www = new WWW(url);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 		{
-			yield return new WaitForSeconds(0.1f);
+			yield return new WaitForSeconds(Modules.requestTime);
 		}
 		if (string.IsNullOrEmpty(www.error) && url != "Null" && www.texture != null && avatar != null)
 		{

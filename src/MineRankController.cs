@@ -82,7 +82,7 @@ public class MineRankController : MonoBehaviour
     {
         WWW www = new WWW(url);
         while (!www.isDone && string.IsNullOrEmpty(www.error))
-            yield return new WaitForSeconds(0.1f);
+            yield return new WaitForSeconds(Modules.requestTime);
 
         // Each read of www.texture makes a new texture, so it is read once.
         Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;

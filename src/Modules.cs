@@ -355,7 +355,7 @@ public class Modules : MonoBehaviour
         WWW www = new WWW(linkPostAvatar, form);
         while (!www.isDone)
         {
-            yield return new WaitForSeconds(0.1f);
+            yield return new WaitForSeconds(requestTime);
         }
         if (www.text == "Done")
         {
