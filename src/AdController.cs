@@ -73,8 +73,7 @@ public class AdController : MonoBehaviour
          }
         else if (typeAds == TypeAds.Admob)
         {
-        if (bannerView != null)
-            bannerView.Destroy();
+        removeBannerAd();
         if (isOnTop)
         {
              bannerView = new BannerView(bannerAdId, AdSize.SmartBanner, AdPosition.Top);
